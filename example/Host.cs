@@ -111,6 +111,13 @@ public static class Host
 			.Select(g => g.GetComponent<Button>()).Where(b => b != null && b.interactable && b.enabled).ToList();
 	}
 
+	static bool IsDialog(GameObject go)
+	{
+		for (Transform t = go.transform; t != null; t = t.parent)
+			if (DialogTypes.Any(type => t.gameObject.GetComponent(type) != null)) return true;
+		return false;
+	}
+
 	/// <summary>Every active text on screen, one a line, dialogs last; buttons in brackets; where the dog stands in screen pixels.</summary>
 	public static string Screen()
 	{
@@ -118,9 +125,11 @@ public static class Host
 		foreach (GameObject go in EngineHost.SceneObjects())
 		{
 			if (!go.activeInHierarchy) continue;
+			StringBuilder sb = IsDialog(go) ? dialogs : scene;
+			InputField field = go.GetComponent<InputField>();
+			if (field != null) sb.Append("  (input) ").Append(field.text.Replace("\n", " / ")).Append('\n');
 			Text text = go.GetComponent<Text>();
 			if (text == null || !text.enabled || text.text.Length == 0) continue;
-			StringBuilder sb = DialogTypes.Any(t => go.transform.root.gameObject.GetComponent(t) != null) ? dialogs : scene;
 			string shown = text.text.Replace("\n", " / ");
 			Button button = go.transform.parent != null ? go.transform.parent.gameObject.GetComponent<Button>() : null;
 			if (button != null) shown = "[" + shown + "]" + (button.interactable ? "" : " (disabled)");
