@@ -1,5 +1,5 @@
 // The host example's driver: starts the game at scene "first", runs frames and carries out typed
-// commands (click, tap, type, key, wait, pause, resume, screen, quit); shows the screen as text.
+// commands (click, tap, type, key, wait, pause, resume, offer, screen, quit); shows the screen as text.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -59,6 +59,10 @@ public static class Host
 				EngineHost.Pause(false);
 				EngineHost.Run(SettleSeconds);
 				break;
+			case "offer":
+				TapjoyUnity.Tapjoy.CompleteOffer(int.Parse(arg, CultureInfo.InvariantCulture));
+				EngineHost.Run(SettleSeconds);
+				break;
 			case "screen":
 				Console.Write(Screen());
 				break;
@@ -67,7 +71,7 @@ public static class Host
 			case "":
 				break;
 			default:
-				Console.WriteLine("commands: click NAME | tap X Y | type TEXT | key escape | wait SECONDS | pause | resume | screen | quit");
+				Console.WriteLine("commands: click NAME | tap X Y | type TEXT | key escape | wait SECONDS | pause | resume | offer POINTS | screen | quit");
 				break;
 		}
 		return !EngineHost.QuitRequested;

@@ -53,14 +53,11 @@ namespace UnityEngine
 		/// <summary>Loads a scene now, as Application.LoadLevel does at the end of a frame.</summary>
 		public static void LoadScene(string name) { pendingScene = name; DoPendingLoad(); }
 
-		/// <summary>Forgets every object, coroutine and pending load (tests start each game afresh).</summary>
+		/// <summary>Destroys every object and forgets every coroutine and pending load (tests start each game afresh).</summary>
 		public static void Reset()
 		{
-			foreach (GameObject go in objects)
-			{
-				go.destroyed = true;
-				foreach (Component c in go.components) c.destroyed = true;
-			}
+			foreach (GameObject go in SceneObjects())
+				if (go.transform.parent == null) DestroyNow(go);
 			objects.Clear(); coroutines.Clear(); destroys.Clear(); pendingAwake.Clear();
 			pendingScene = null; QuitRequested = false; time = 0; frameCount = 0;
 			Input.EndFrame();
