@@ -109,29 +109,10 @@ public static class Scenes
 		});
 		EngineHost.RegisterResource("Prefab/ServerNoticeDialog", serverNoticeDialog);
 
-		nameInputPanel = EngineHost.Prefab(() =>
-		{
-			GameObject root = Node("NameInputPanel", null);
-			NameInputPanel p = root.AddComponent<NameInputPanel>();
-			Label("title", root, "名前を入力してください");
-			p.inputField = Node("input", root).AddComponent<InputField>();
-			p.inputField.onValueChanged.AddListener(v => p.OnTextChange());
-			Btn("ok", root, "OK", () => p.OnButtonClick("ok"));
-			Btn("cancel", root, "キャンセル", () => p.OnButtonClick("cancel"));
-			return root;
-		});
-
-		codeInputPanel = EngineHost.Prefab(() =>
-		{
-			GameObject root = Node("DataTransferCodeInputPanel", null);
-			DataTransferCodeInputPanel p = root.AddComponent<DataTransferCodeInputPanel>();
-			Label("title", root, "機種変更コードを入力してください");
-			p.inputField = Node("input", root).AddComponent<InputField>();
-			p.inputField.onValueChanged.AddListener(v => p.OnTextChange());
-			Btn("ok", root, "OK", () => p.OnButtonClick("ok"));
-			Btn("cancel", root, "キャンセル", () => p.OnButtonClick("cancel"));
-			return root;
-		});
+		nameInputPanel = EngineHost.Prefab(() => InputPanel<NameInputPanel>("名前を入力してください",
+			(p, f) => { p.inputField = f; f.onValueChanged.AddListener(v => p.OnTextChange()); }, (p, b) => p.OnButtonClick(b)));
+		codeInputPanel = EngineHost.Prefab(() => InputPanel<DataTransferCodeInputPanel>("機種変更コードを入力してください",
+			(p, f) => { p.inputField = f; f.onValueChanged.AddListener(v => p.OnTextChange()); }, (p, b) => p.OnButtonClick(b)));
 
 		scrollRow = EngineHost.Prefab(() => Row("ScrollItem"));
 		videoRow = EngineHost.Prefab(() => Row("VideoItem"));
@@ -182,6 +163,17 @@ public static class Scenes
 			root.AddComponent<AutoDestroy>().destroyWait = 2f;
 			return root;
 		});
+	}
+
+	static GameObject InputPanel<T>(string title, System.Action<T, InputField> wire, System.Action<T, string> click) where T : MonoBehaviour
+	{
+		GameObject root = Node(typeof(T).Name, null);
+		T panel = root.AddComponent<T>();
+		Label("title", root, title);
+		wire(panel, Node("input", root).AddComponent<InputField>());
+		Btn("ok", root, "OK", () => click(panel, "ok"));
+		Btn("cancel", root, "キャンセル", () => click(panel, "cancel"));
+		return root;
 	}
 
 	static GameObject Row(string name)
