@@ -122,7 +122,7 @@ public static class Host
 		return false;
 	}
 
-	/// <summary>Every active text on screen, one a line, dialogs last; buttons in brackets; where the dog stands in screen pixels.</summary>
+	/// <summary>Every active text on screen, one a line, dialogs last; buttons in brackets; pictures shown; where the dog stands in screen pixels.</summary>
 	public static string Screen()
 	{
 		StringBuilder scene = new StringBuilder(), dialogs = new StringBuilder();
@@ -130,6 +130,8 @@ public static class Host
 		{
 			if (!go.activeInHierarchy) continue;
 			StringBuilder sb = IsDialog(go) ? dialogs : scene;
+			SpriteRenderer picture = go.GetComponent<SpriteRenderer>();
+			if (picture != null && picture.sprite != null) sb.Append("  (picture ").Append(picture.sprite.name).Append(")\n");
 			InputField field = go.GetComponent<InputField>();
 			if (field != null) sb.Append("  (input) ").Append(field.text.Replace("\n", " / ")).Append('\n');
 			Text text = go.GetComponent<Text>();
