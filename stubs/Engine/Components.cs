@@ -8,8 +8,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public const float PixelsPerUnit = 100f;
-		public bool orthographic = true;
-		public float orthographicSize = Screen.height / PixelsPerUnit / 2f;
 		public static Camera main { get { return Object.FindObjectOfType<Camera>(); } }
 
 		public Vector3 ScreenToWorldPoint(Vector3 p)
@@ -32,7 +30,7 @@ namespace UnityEngine
 
 	public class BoxCollider2D : Collider2D
 	{
-		public Vector2 size = Vector2.one;
+		public Vector2 size = new Vector2(1, 1);
 		internal override bool Contains(Vector2 p)
 		{
 			Vector3 s = transform.lossyScale;

@@ -52,7 +52,6 @@ namespace UnityEngine
 		internal EngineHost.Builder builder;
 		public Transform transform { get; private set; }
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] components)
 		{
 			this.name = name;
@@ -160,8 +159,6 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartCoroutine(this, routine); }
 		public void StopCoroutine(IEnumerator routine) { EngineHost.StopCoroutine(this, routine); }
 		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.stopped = true; }
-		public void StopAllCoroutines() { EngineHost.StopAllCoroutines(this); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class Transform : Component
@@ -175,13 +172,6 @@ namespace UnityEngine
 
 		public Transform parent { get { return parentTransform; } set { SetParent(value, true); } }
 		public Transform root { get { return parentTransform == null ? this : parentTransform.root; } }
-		public int childCount { get { return children.Count; } }
-		public Transform GetChild(int index) { return children[index]; }
-		public Transform Find(string childName)
-		{
-			foreach (Transform c in children) if (c.gameObject.name == childName) return c;
-			return null;
-		}
 
 		public Vector3 lossyScale
 		{
@@ -215,7 +205,6 @@ namespace UnityEngine
 	public class RectTransform : Transform
 	{
 		public Vector2 sizeDelta { get; set; }
-		public Vector2 anchoredPosition { get { return localPosition; } set { localPosition = value; } }
 	}
 
 	public class YieldInstruction { }
@@ -237,8 +226,6 @@ namespace UnityEngine
 
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class HideInInspector : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)]
 	public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
 }

@@ -292,11 +292,6 @@ namespace UnityEngine
 			foreach (Coroutine c in coroutines) if (c.owner == owner && c.routine == routine) c.stopped = true;
 		}
 
-		internal static void StopAllCoroutines(MonoBehaviour owner)
-		{
-			foreach (Coroutine c in coroutines) if (c.owner == owner) c.stopped = true;
-		}
-
 		/// <summary>Runs a coroutine to its next yield and decides when it resumes.</summary>
 		static void Step(Coroutine c)
 		{

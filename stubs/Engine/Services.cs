@@ -37,18 +37,16 @@ namespace UnityEngine
 		public static void LogException(Exception e) { ErrorCount++; Write("[Exception] " + e); }
 	}
 
-	public enum KeyCode { None, Escape, Return, Space }
+	public enum KeyCode { None, Escape }
 
 	public static class Input
 	{
 		static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
-		static bool mouseHeld, mouseDown, mouseUp;
+		static bool mouseHeld, mouseUp;
 		public static Vector3 mousePosition { get; private set; }
 
 		public static bool GetKey(KeyCode key) { return keys.Contains(key); }
-		public static bool GetKeyDown(KeyCode key) { return keys.Contains(key); }
 		public static bool GetMouseButton(int button) { return button == 0 && mouseHeld; }
-		public static bool GetMouseButtonDown(int button) { return button == 0 && mouseDown; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUp; }
 
 		/// <summary>The host presses a key for the next frame.</summary>
@@ -57,12 +55,12 @@ namespace UnityEngine
 		public static void Tap(float x, float y)
 		{
 			mousePosition = new Vector3(x, y, 0);
-			mouseHeld = mouseDown = mouseUp = true;
+			mouseHeld = mouseUp = true;
 		}
-		internal static void EndFrame() { keys.Clear(); mouseHeld = mouseDown = mouseUp = false; }
+		internal static void EndFrame() { keys.Clear(); mouseHeld = mouseUp = false; }
 	}
 
-	public enum SystemLanguage { English, Japanese, Unknown }
+	public enum SystemLanguage { English, Japanese }
 
 	public static class Application
 	{
@@ -113,7 +111,6 @@ namespace UnityEngine
 		public static void SetInt(string key, int value) { Values[key] = value; }
 		public static void SetFloat(string key, float value) { Values[key] = value; }
 		public static void SetString(string key, string value) { Values[key] = value; }
-		public static bool HasKey(string key) { return Values.ContainsKey(key); }
 		public static void DeleteKey(string key) { Values.Remove(key); }
 		public static void DeleteAll() { Values.Clear(); }
 
@@ -169,10 +166,7 @@ namespace UnityEngine
 		public byte[] bytes { get; internal set; }
 	}
 
-	public class AudioClip : Object
-	{
-		public float length { get; internal set; }
-	}
+	public class AudioClip : Object { }
 
 	public class Texture : Object
 	{
@@ -216,7 +210,7 @@ namespace UnityEngine
 				if (!File.Exists(file)) continue;
 				byte[] bytes = File.ReadAllBytes(file);
 				Object asset;
-				if (ext == ".wav") asset = new AudioClip { name = name, length = WavLength(bytes) };
+				if (ext == ".wav") asset = new AudioClip { name = name };
 				else if (ext == ".png")
 				{
 					Texture2D tex = new Texture2D(0, 0) { name = name };
@@ -227,13 +221,6 @@ namespace UnityEngine
 				return type.IsInstanceOfType(asset) ? asset : null;
 			}
 			return null;
-		}
-
-		static float WavLength(byte[] b)
-		{
-			if (b.Length < 44) return 0f;
-			int byteRate = BitConverter.ToInt32(b, 28);
-			return byteRate > 0 ? (b.Length - 44) / (float)byteRate : 0f;
 		}
 	}
 

@@ -5,7 +5,6 @@ using UnityEngine;
 public static class SocialConnector
 {
 	public static string LastText { get; private set; }
-	public static string LastUrl { get; private set; }
 	public static string LastImagePath { get; private set; }
 
 	public static void Share (string text, string url, string imagePath)
@@ -13,7 +12,6 @@ public static class SocialConnector
 		Debug.Log ("[SocialConnector] share text: " + text);
 		Debug.Log ("[SocialConnector] share url: " + url + ", image: " + imagePath);
 		LastText = text;
-		LastUrl = url;
 		LastImagePath = imagePath;
 	}
 }
