@@ -122,7 +122,7 @@ public static class Host
 		return false;
 	}
 
-	/// <summary>Every active text on screen, one a line, dialogs last; buttons in brackets; pictures shown; where the dog stands in screen pixels.</summary>
+	/// <summary>Every active text on screen, one a line, dialogs last; buttons in brackets; pictures and images shown; where the dog stands in screen pixels.</summary>
 	public static string Screen()
 	{
 		StringBuilder scene = new StringBuilder(), dialogs = new StringBuilder();
@@ -132,6 +132,8 @@ public static class Host
 			StringBuilder sb = IsDialog(go) ? dialogs : scene;
 			SpriteRenderer picture = go.GetComponent<SpriteRenderer>();
 			if (picture != null && picture.sprite != null) sb.Append("  (picture ").Append(picture.sprite.name).Append(")\n");
+			RawImage image = go.GetComponent<RawImage>();
+			if (image != null && image.enabled && image.texture != null) sb.Append("  (image ").Append(image.texture.width).Append('x').Append(image.texture.height).Append(")\n");
 			InputField field = go.GetComponent<InputField>();
 			if (field != null) sb.Append("  (input) ").Append(field.text.Replace("\n", " / ")).Append('\n');
 			Text text = go.GetComponent<Text>();

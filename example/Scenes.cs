@@ -146,8 +146,8 @@ public static class Scenes
 		tapEffect = EngineHost.Prefab(() =>
 		{
 			GameObject root = Node("TapEffect", null, false);
-			root.AddComponent<SpriteRenderer>();
-			root.AddComponent<Animator>().clipLength = 0.5f;
+			root.AddComponent<SpriteRenderer>().sprite = new Sprite { name = "tap_effect" }; // blank placeholder art
+			root.AddComponent<Animator>().clipLength = 1.5f; // outlasts the 1 s a command runs
 			root.AddComponent<Animation>();
 			return root;
 		});
@@ -159,8 +159,9 @@ public static class Scenes
 		firstBootStar = EngineHost.Prefab(() =>
 		{
 			GameObject root = Node("FirstBootStar", null, false);
+			root.AddComponent<SpriteRenderer>().sprite = new Sprite { name = "first_boot_star" }; // blank placeholder art
 			root.AddComponent<DontDestroyOnLoad>();
-			root.AddComponent<AutoDestroy>().destroyWait = 2f;
+			root.AddComponent<AutoDestroy>().destroyWait = 5f; // outlasts the 3 s a start runs
 			return root;
 		});
 	}

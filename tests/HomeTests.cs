@@ -181,7 +181,7 @@ public class HomeTests
 		Input.Tap(p.x, p.y);
 		TestGame.Find<Player>().OnUserTap();
 		Assert.Single(EngineHost.SceneObjects(), g => g.name == "TapEffect(Clone)");
-		EngineHost.Run(1f);
+		EngineHost.Run(2f);
 		Assert.DoesNotContain(EngineHost.SceneObjects(), g => g.name == "TapEffect(Clone)");
 		Assert.Equal("fuse", DogAnim().lastTrigger);
 		Assert.Contains("（ふせ）", TestGame.Screen());

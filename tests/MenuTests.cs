@@ -282,7 +282,7 @@ public class MenuTests
 		Assert.Null(GameObject.Find("DebugManager"));
 		Assert.NotNull(TestGame.Find<GoogleAnalytics>());
 		Assert.Contains("appview /Init/", GoogleAnalyticsForApps.Hits);
-		EngineHost.Run(1.4f);
+		EngineHost.Run(4.4f);
 		Assert.NotNull(GameObject.Find("FirstBootStar(Clone)"));
 		EngineHost.Run(0.3f);
 		Assert.Null(GameObject.Find("FirstBootStar(Clone)"));
