@@ -13,10 +13,11 @@ using Xunit;
 using Process = System.Diagnostics.Process;
 using ProcessStartInfo = System.Diagnostics.ProcessStartInfo;
 
-/// <summary>The game's server stand-in (stubs/Server) as a child process on a free port, with its notices file and image folder.</summary>
+/// <summary>The game's server stand-in (stubs/Server) as a child process on a free port, with its notices file, image folder and codes file.</summary>
 sealed class StandInServer : IDisposable
 {
-	readonly Process process;
+	Process process;
+	readonly ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
 	readonly CultureInfo culture = CultureInfo.CurrentUICulture;
 	public readonly string Dir = Directory.CreateTempSubdirectory("server-tests").FullName;
 	public string Notices { get { return Path.Combine(Dir, "notices.json"); } }
@@ -29,23 +30,29 @@ sealed class StandInServer : IDisposable
 		// tests/bin/CONFIG/TFM/ → stubs/Server/bin/CONFIG/TFM/Server.dll
 		DirectoryInfo output = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd('/', '\\'));
 		string dll = Path.Combine(output.Parent.Parent.Parent.Parent.FullName, "stubs/Server/bin", output.Parent.Name, output.Name, "Server.dll");
-		int port = FreePort();
-		ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
-		foreach (string a in new[] { dll, "--port", port.ToString(), "--notices", Notices, "--files", Path.Combine(Dir, "files") }) start.ArgumentList.Add(a);
+		foreach (string a in new[] { dll, "--port", "0", "--notices", Notices, "--files", Path.Combine(Dir, "files"), "--codes", Path.Combine(Dir, "codes.json") }) start.ArgumentList.Add(a);
 		if (wallType != null) { start.ArgumentList.Add("--wall-type"); start.ArgumentList.Add(wallType); }
+		Restart();
+		// the game's texts in Japanese, whatever the machine's language
+		CultureInfo.CurrentUICulture = new CultureInfo("ja-JP");
+		AdNetwork.Shown.Clear();
+		Application.OpenedUrls.Clear();
+	}
+
+	/// <summary>Stops the server, if running, and starts it again on a free port.</summary>
+	public void Restart()
+	{
+		if (process != null) { process.Kill(true); process.WaitForExit(); }
+		int port = FreePort();
+		start.ArgumentList[2] = port.ToString();
 		process = Process.Start(start);
 		var line = process.StandardOutput.ReadLineAsync();
 		if (!line.Wait(30000) || line.Result == null || !line.Result.StartsWith("server listening"))
 		{
 			Dispose();
-			Assert.Fail("server stand-in did not start: " + dll);
+			Assert.Fail("server stand-in did not start: " + start.ArgumentList[0]);
 		}
 		TestGame.ServerUrl = "http://127.0.0.1:" + port;
-		// the game's texts in Japanese, whatever the machine's language
-		CultureInfo.CurrentUICulture = new CultureInfo("ja-JP");
-		AdNetwork.Shown.Clear();
-		Application.OpenedUrls.Clear();
-		Tapjoy.ResetForTests();
 	}
 
 	public static int FreePort()
@@ -254,13 +261,23 @@ public class ServerTests
 			Offer(50);
 			Assert.Contains("50pt / 手に入れました！", Dialogs());
 			Assert.Equal(350m, GameMoney.Get());
+
+			// the balance outlives the launch: only what is earned after it is added
+			TestGame.Relaunch();
+			Host.Click("shop");
+			Host.Click("見てみる");
+			Host.Click("OK");
+			Assert.Equal(350m, GameMoney.Get());
+			Offer(100);
+			Assert.Contains("100pt / 手に入れました！", Dialogs());
+			Assert.Equal(450m, GameMoney.Get());
 		}
 	}
 
 	[Fact]
 	public void J19_SaveIssuesCodeAndRestoreBringsTheNameBackAndReloads()
 	{
-		using (new StandInServer())
+		using (StandInServer server = new StandInServer())
 		{
 			TestGame.NewGame();
 			TestGame.CloseDialogs();
@@ -273,7 +290,8 @@ public class ServerTests
 			string code = Regex.Match(Dialogs(), "機種変更コード: ([A-Z0-9]+)").Groups[1].Value;
 			Assert.NotEmpty(code);
 
-			TestGame.NewGame(); // another device
+			server.Restart(); // the code outlives the server's run
+			TestGame.NewGame(); // another device, later
 			TestGame.CloseDialogs();
 			Player before = TestGame.Find<Player>();
 			Host.Click("menu");

@@ -25,6 +25,7 @@ public static class TestGame
 		Debug.Lines.Clear();
 		Debug.ErrorCount = 0;
 		AudioSource.Log.Clear();
+		TapjoyUnity.Tapjoy.ResetForTests(); // a new launch is not connected yet
 		// The game's own server is out of reach: its requests fail at once unless a test starts the stand-in.
 		WWW.Server = ServerUrl;
 		Host.Start();

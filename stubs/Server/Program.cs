@@ -1,5 +1,6 @@
 // Stand-in for the game's web server (notices, ad type, data transfer).
-// Usage: Server --port N [--notices FILE] [--files DIR] [--wall-type TYPE]
+// Usage: Server --port N [--notices FILE] [--files DIR] [--wall-type TYPE] [--codes FILE]
+// The data-transfer codes it issues are kept in the codes file, read again when it starts.
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;
@@ -11,9 +12,9 @@ class Program
 {
     class Saved { public string Name; public string UserId; public DateTime Date; }
 
-    static string noticesFile, filesDir, wallType = "";
-    static readonly Dictionary<string, Saved> saved = new Dictionary<string, Saved>();
-    static readonly JsonSerializerOptions json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+    static string noticesFile, filesDir, codesFile, wallType = "";
+    static Dictionary<string, Saved> saved = new Dictionary<string, Saved>();
+    static readonly JsonSerializerOptions json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping, IncludeFields = true };
 
     static int Main(string[] args)
     {
@@ -26,14 +27,17 @@ class Program
                 case "--notices": noticesFile = args[i + 1]; break;
                 case "--files": filesDir = Path.GetFullPath(args[i + 1]); break;
                 case "--wall-type": wallType = args[i + 1]; break;
+                case "--codes": codesFile = args[i + 1]; break;
                 default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
             }
         }
         if (port <= 0)
         {
-            Console.Error.WriteLine("usage: Server --port N [--notices FILE] [--files DIR] [--wall-type TYPE]");
+            Console.Error.WriteLine("usage: Server --port N [--notices FILE] [--files DIR] [--wall-type TYPE] [--codes FILE]");
             return 2;
         }
+        if (codesFile != null && File.Exists(codesFile))
+            saved = JsonSerializer.Deserialize<Dictionary<string, Saved>>(File.ReadAllText(codesFile), json);
 
         var listener = new HttpListener();
         listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
@@ -75,6 +79,7 @@ class Program
                 do code = RandomNumberGenerator.GetString("ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789", 8);
                 while (saved.ContainsKey(code));
                 saved[code] = new Saved { Name = name, UserId = query["user_id"] ?? "", Date = DateTime.Now };
+                if (codesFile != null) File.WriteAllText(codesFile, JsonSerializer.Serialize(saved, json));
                 WriteJson(ctx, 200, new Dictionary<string, string>
                 {
                     ["title"] = "機種変更コードを発行しました",

@@ -1,4 +1,5 @@
-// Stand-in for the Tapjoy offerwall plug-in: connection, the user's currency balance ("pt")
+// Stand-in for the Tapjoy offerwall plug-in: connection, the user's currency balance ("pt"),
+// kept across launches in the saved data under a key of its own as the user's Tapjoy account keeps it,
 // and the offerwall placement. CompleteOffer and ResetForTests are hooks for the host and tests.
 using System;
 using UnityEngine;
@@ -11,7 +12,12 @@ namespace TapjoyUnity
 		public static event Action<string, int> OnGetCurrencyBalanceResponse;
 		public static event Action<string, int> OnEarnedCurrency;
 
-		private static int balance;
+		private const string BALANCE_KEY = "TAPJOY_STAND_IN_BALANCE";
+
+		private static int balance {
+			get { return PlayerPrefs.GetInt (BALANCE_KEY, 0); }
+			set { PlayerPrefs.SetInt (BALANCE_KEY, value); PlayerPrefs.Save (); }
+		}
 
 		public static bool IsConnected { get; private set; }
 
@@ -36,11 +42,10 @@ namespace TapjoyUnity
 			if (OnEarnedCurrency != null) OnEarnedCurrency ("pt", amount);
 		}
 
-		// Hook: back to a fresh install (not connected, zero balance).
+		// Hook: a new launch of the app (not connected); the balance stays in the saved data.
 		public static void ResetForTests ()
 		{
 			IsConnected = false;
-			balance = 0;
 		}
 	}
 
