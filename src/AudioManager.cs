@@ -161,17 +161,17 @@ public class AudioManager : MonoBehaviour
                 // The three settings labels sit at y 30, 50 and 70. Clip rows restart their count
                 // at y 100, 25 pixels apart.
                 num = 0;
-                foreach (AudioClip item in AudioClipDict.Values)
+                foreach (KeyValuePair<string, AudioClip> item in AudioClipDict)
                 {
-                    // Dictionary keys are clip names, so looking up item.name finds the same clip.
-                    bool playing = (CurrentAudioSource != null) && (CurrentAudioSource.clip == AudioClipDict[item.name]);
+                    // Dictionary keys are the names the clips were requested by, so PlayBgm finds them.
+                    bool playing = (CurrentAudioSource != null) && (CurrentAudioSource.clip == item.Value);
 
                     // 再生ボタン
                     if (GUI.Button(new Rect(20, 100 + (num * 25), 40, 20), "Play"))
                     {
-                        PlayBgm(item.name);
+                        PlayBgm(item.Key);
                     }
-                    string text = string.Format("[{0}] {1}", playing ? "X" : "_", item.name);
+                    string text = string.Format("[{0}] {1}", playing ? "X" : "_", item.Key);
                     GUI.Label(new Rect(70, 100 + (num++ * 25), 1000, 20), text);
                 }
 
@@ -281,8 +281,8 @@ public class AudioManager : MonoBehaviour
         CurrentAudioSource.clip = AudioClipDict[bgmName];
 
         // フェードインのコルーチンを開始
-        fadeInCoroutine = fadeIn(CurrentAudioSource, TimeToFade, CurrentAudioSource.volume, TargetVolume, firstWait);
-        // Fade-in starts from whatever volume the new source was left at. Its start is delayed by
+        fadeInCoroutine = fadeIn(CurrentAudioSource, TimeToFade, 0.0f, TargetVolume, firstWait);
+        // Fade-in starts from silence. Its start is delayed by
         // TimeToFade * (1 - CrossFadeRatio). With TimeToFade 1 and ratio 0.25 the new track waits
         // 0.75 s; with ratio 1 both fades run together.
         StartCoroutine(fadeInCoroutine);
@@ -494,7 +494,7 @@ public class AudioManager : MonoBehaviour
     /// </summary>
     private bool isExistBgm(string fileName)
     {
-        // BGM and SE share one cache keyed by the asset's name, so a name already loaded as SE
+        // BGM and SE share one cache keyed by the requested name, so a name already loaded as SE
         // also passes this check.
         if (AudioClipDict.ContainsKey(fileName))
         {
@@ -504,7 +504,7 @@ public class AudioManager : MonoBehaviour
         var bgm = Resources.Load<AudioClip>("Audio/BGM/" + fileName) as AudioClip;
         if (bgm != null)
         {
-            AudioClipDict.Add(bgm.name, bgm);
+            AudioClipDict.Add(fileName, bgm);
             return true;
         }
 
@@ -524,7 +524,7 @@ public class AudioManager : MonoBehaviour
         var se = Resources.Load<AudioClip>("Audio/SE/" + fileName) as AudioClip;
         if (se != null)
         {
-            AudioClipDict.Add(se.name, se);
+            AudioClipDict.Add(fileName, se);
             return true;
         }
 

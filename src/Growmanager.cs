@@ -91,6 +91,7 @@ public class GrowManager : MonoBehaviour
 		if (newSize > 0) {
 			int up = currentSize + newSize;
 			up = Mathf.Clamp(up , DEFAULT_SIZE , MAX_SIZE );
+			newSize = up - currentSize;
 			this.SetSize(up);
 			TimeManager.updateLastSaveDate(LAST_SIZE_SAVE_DATE_SAVE_KEY);
 		}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 public class MasterTableBase<T> where T : MasterBase, new()
@@ -37,12 +38,6 @@ public class MasterTableBase<T> where T : MasterBase, new()
                 i--;
             }
         }
-        for (int i = 0; i < lines.Count; i++)
-        {
-            // Quotes only serve to join lines. ParseLine still splits on every comma, including
-            // commas that were inside quotes.
-            lines[i] = lines[i].Replace("\"", string.Empty);
-        }
         #endregion
         
         // Each Load replaces the list. All is null until Load has run.
@@ -55,7 +50,8 @@ public class MasterTableBase<T> where T : MasterBase, new()
 
 	private void ParseLine(string line, string[] headerElements)
 	{
-		var elements = line.Split(',');
+		// Only commas outside quotes split fields; the quotes themselves are dropped from the values.
+		var elements = Regex.Split(line, ",(?=(?:[^\"]*\"[^\"]*\")*[^\"]*$)");
         // Any line with no comma is skipped, not only empty lines.
         if (elements.Length == 1)   // 空行の要素数は1
         {
@@ -69,7 +65,7 @@ public class MasterTableBase<T> where T : MasterBase, new()
 		var dic = new Dictionary<string, string>();
 		for (int i = 0; i < elements.Length; i++) {
 			// A duplicated header name makes Add throw on the first data row.
-			dic.Add(headerElements[i], elements[i]);
+			dic.Add(headerElements[i], elements[i].Replace("\"", string.Empty));
 		}
 		var master = new T();
 		master.Load(dic);

@@ -31,6 +31,7 @@ public class NendNativeAd : MonoBehaviour {
 		if (isShowing && isTimerHide) {
 			this.hideTimer += Time.deltaTime;
 			if (this.hideTimer >= this.hideSec) {
+				this.viewObj.SetActive (false);
 				this.isShowing = false;
 				this.hideTimer = 0f;
 				this.reloadTimer = reloadSec;

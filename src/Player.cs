@@ -575,7 +575,7 @@ public class Player : MonoBehaviour
     {
         Vector2 walkGoalPos = new Vector2(0.0f, 0.0f);
         float _speed = 7f;
-        SetFlip(true);
+        SetFlip(walkGoalPos.x >= transform.position.x);
 
         while (true)
         {

@@ -75,6 +75,7 @@ public class ServerNotice : MonoBehaviour {
 			serverNoticeData[] result = new serverNoticeData[0];
 			callback (result);
 		}
+		www.Dispose();
 	}
 
     private bool IsJson(string input)

@@ -57,11 +57,13 @@ public class ServerNoticeDialog : MonoBehaviour {
 		if (imageUrl != null) {
 			WWW www = new WWW (imageUrl);
 			yield return www;
-	        if (www.error == null && www.texture != null)
+			Texture2D texture = www.error == null ? www.textureNonReadable : null;
+	        if (texture != null)
 	        {
 	        	// 読み取り可設定を無しに
-				rawImage.texture = www.textureNonReadable;
+				rawImage.texture = texture;
 	        }
+			www.Dispose ();
 		}
 	}
 }

@@ -49,7 +49,7 @@ public class TrickManager : MonoBehaviour {
 
 	private bool IsAvailableTrickId(int trickId)
 	{
-		return TrickMasterManager.Instance.Get (trickId).isDefaultOpen || PlayerPrefs.GetInt (GetAvailableTrickIdSaveKey (trickId), 0) == 1;
+		return TrickMasterManager.Instance.IsExist (trickId) && (TrickMasterManager.Instance.Get (trickId).isDefaultOpen || PlayerPrefs.GetInt (GetAvailableTrickIdSaveKey (trickId), 0) == 1);
 	}
 
 	public void SetTrickIdAvailable(int trickId)

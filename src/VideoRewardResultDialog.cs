@@ -47,7 +47,7 @@ public class VideoRewardResultDialog : MonoBehaviour {
 			textUtScale.easeType = uTools.EaseType.linear;
 			textUtScale.Play (uTools.PlayDirection.Forward);
 			var randomIndex = Random.Range (0, masterList.Count);
-			if (randomIndex == beforeIndex) {
+			if (randomIndex == beforeIndex && masterList.Count > 1) {
 				continue;
 			}
 			resultText.text = masterList [randomIndex].pt.ToString ();

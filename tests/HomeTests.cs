@@ -215,6 +215,10 @@ public class HomeTests
 		PlayerPrefs.SetInt("AVAILABLE_TRICK_ID_SAVE_KEY_2", 0);
 		tricks.SetTrickIdAvailable(3);
 		Assert.Equal("otete/お手 chinchin/ちんちん otete/お手", steps(3));
+
+		// with the first row open by default, ids past the last row still wrap round
+		TrickMasterManager.Instance.Get(1).Load(new System.Collections.Generic.Dictionary<string, string> { ["isDefaultOpen"] = "true" });
+		Assert.Equal("otete/お手 chinchin/ちんちん otete/お手 chinchin/ちんちん", steps(4));
 	}
 
 	[Fact]
@@ -328,7 +332,15 @@ public class HomeTests
 			Assert.Equal("se dog pitch 1.00 volume 1.00", AudioSource.Log.Last());
 			a.PlaySe("count");
 			Assert.Equal(3, Debug.ErrorCount);
+
+			// a clip in a subfolder, loaded twice, plays under the name it was asked by
+			string home = Directory.CreateDirectory(Path.Combine(Resources.Root, "Audio", "BGM", "home")).FullName;
+			File.WriteAllBytes(Path.Combine(home, "bgm_4.wav"), new byte[0]);
+			a.LoadBgm("home/bgm_4");
+			a.LoadBgm("home/bgm_4");
+			a.PlayBgm("home/bgm_4");
+			Assert.Equal("play bgm_4", AudioSource.Log.Last());
 		}
-		finally { Directory.Delete(Resources.Root); Resources.Root = root; }
+		finally { Directory.Delete(Resources.Root, true); Resources.Root = root; }
 	}
 }

@@ -51,14 +51,16 @@ public class MasterTests
 				"1,1,石,\"丸い\n石\",1,5\r\n" +
 				"2,2,too,many,columns,1,5\r\n" +
 				"\r\n" +
-				"3,3,枝,細い,1,2\r\n");
+				"3,3,枝,細い,1,2\r\n" +
+				"4,1,葉,\"緑の,葉\",1,3\r\n");
 			Resources.Root = dir;
 			Debug.Lines.Clear();
 			var table = new MasterTableBase<ItemMaster>();
 			table.Load("Items");
 
-			Assert.Equal(new[] { 1, 3 }, table.All.Select(m => m.itemId));
+			Assert.Equal(new[] { 1, 3, 4 }, table.All.Select(m => m.itemId));
 			Assert.Equal("丸い\n石", table.All[0].description);
+			Assert.Equal("緑の,葉", table.All[2].description);
 			Assert.Equal(2, table.All[1].weight);
 			Assert.Contains(Debug.Lines, l => l.StartsWith("[Warning]") && l.Contains("2,2,too,many"));
 		}

@@ -185,6 +185,11 @@ public class ShopTests
 		Assert.True(Host.Click("閉じる"), TestGame.Screen());
 		Assert.Contains("  500pt", Shop());
 		Assert.Equal(0, Debug.ErrorCount);
+
+		// a table of one row: the roll shows that row and ends
+		VideoRewardPointMasterManager.Instance.GetAll().RemoveRange(1, 6);
+		Assert.True(System.Threading.Tasks.Task.Run(() => { Host.Click("再生"); EngineHost.Run(8f); }).Wait(30000), "the roll never ends");
+		Assert.Equal("15", TestGame.Find<VideoRewardResultDialog>().resultText.text);
 	}
 
 	[Fact]

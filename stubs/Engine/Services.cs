@@ -225,7 +225,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>A real HTTP GET, done in the constructor. WWW_SERVER (e.g. http://127.0.0.1:8765) takes every request, path and query kept.</summary>
-	public class WWW : YieldInstruction
+	public class WWW : YieldInstruction, IDisposable
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 		public static string Server = Environment.GetEnvironmentVariable("WWW_SERVER");
@@ -263,6 +263,7 @@ namespace UnityEngine
 		}
 
 		public static string EscapeURL(string s) { return System.Net.WebUtility.UrlEncode(s); }
+		public void Dispose() { bytes = null; }
 	}
 
 	/// <summary>Immediate-mode GUI: nothing is drawn and no button is ever pressed.</summary>
