@@ -52,7 +52,7 @@ public class AdManager : MonoBehaviour {
 	/// <summary>
 	/// percent% の確率でダイアログ広告を表示する（100なら必ず、0なら表示しない）
 	/// </summary>
-	public void ShowDilaogAd (int percent) {
+	public void ShowDialogAd (int percent) {
 		if (Random.Range (0, 100) < percent) {
 			AdNetwork.ShowDialogAd ();
 		}

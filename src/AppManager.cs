@@ -113,7 +113,7 @@ public class AppManager : MonoBehaviour {
 				// アプリケーション起動時だけダイアログ広告を表示
 				ServerNotice.Instance.CheckServerNotice((result) => {
 					if (!result) {
-						adManager.ShowDilaogAd(100);
+						adManager.ShowDialogAd(100);
 					}
 				});
 			}

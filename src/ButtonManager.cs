@@ -152,8 +152,8 @@ public class ButtonManager : MonoBehaviour
 	}
 
 	private void UpdateMenuButtonState() {
-		this.nameButton.SetActive (this.IsAvilableMenu ("menu_name"));
-		this.watchButton.SetActive (this.IsAvilableMenu ("menu_watch"));
+		this.nameButton.SetActive (this.IsAvailableMenu ("menu_name"));
+		this.watchButton.SetActive (this.IsAvailableMenu ("menu_watch"));
 	}
 
 	/// <summary>
@@ -161,16 +161,16 @@ public class ButtonManager : MonoBehaviour
 	/// </summary>
 	/// <returns><c>true</c>利用可能<c>false</c>利用不可能</returns>
 	/// <param name="menu">Menu名</param>
-	private bool IsAvilableMenu(string menu) {
-		return PlayerPrefs.GetInt(this.GetAvilableMenuSaveKey(menu), 0) == 1;
+	private bool IsAvailableMenu(string menu) {
+		return PlayerPrefs.GetInt(this.GetAvailableMenuSaveKey(menu), 0) == 1;
 	}
 
-	public void SetAvilableMenu(string menu) {
-		PlayerPrefs.SetInt (this.GetAvilableMenuSaveKey (menu), 1);
+	public void SetAvailableMenu(string menu) {
+		PlayerPrefs.SetInt (this.GetAvailableMenuSaveKey (menu), 1);
 		PlayerPrefs.Save ();
 	}
 
-	private string GetAvilableMenuSaveKey(string menu) {
+	private string GetAvailableMenuSaveKey(string menu) {
 		return MENU_AVAILABLE_SAVE_KEY + "_" + menu;
 	}
 }

@@ -37,12 +37,12 @@ public class DefaultDialog : MonoBehaviour
 			bodyText.gameObject.SetActive (false);
 		}
 		for (int i = 0; i < buttonTitleList.Count; i++) {
-			int revertedIndex = buttonTitleList.Count - i - 1;
+			int reversedIndex = buttonTitleList.Count - i - 1;
 			int buttonNo = buttonTitleList.Count - i;
 
 			GameObject button = (GameObject)Instantiate (buttonPrefab);
 			button.transform.SetParent (this.buttonParentObj.transform, false);
-			button.GetComponentInChildren<Text> ().text = buttonTitleList [revertedIndex];
+			button.GetComponentInChildren<Text> ().text = buttonTitleList [reversedIndex];
 			button.name = buttonNo.ToString ();
 			button.GetComponent<Button> ().onClick.AddListener (() => {
 				this.OnButtonClick (int.Parse (button.name));

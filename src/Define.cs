@@ -9,12 +9,12 @@ public class Define : MonoBehaviour
 	public const string BUNDLE_VERSION = "2.6";
 	public const string APP_ID = "shibainu";
 	public const string IOS_STORE_ID = "1116467838";
-	public const string DEFAULA_PLAYE_NAME = "柴犬";
+	public const string DEFAULT_PLAYER_NAME = "柴犬";
 	public const string APP_TITLE = "柴犬育成";
 	public const string CURRENCY = "pt";
 
     public const string UNITYADS_ID = "YOUR_UNITYADS_ID";
-	public const string IMOBILE_PERTNER_ID = "YOUR_IMOBILE_PARTNER_ID";
+	public const string IMOBILE_PARTNER_ID = "YOUR_IMOBILE_PARTNER_ID";
 	public const string IMOBILE_MEDIA_ID = "YOUR_IMOBILE_MEDIA_ID";
 	public const string IMOBILE_DIALOG_SPOT_ID = "YOUR_IMOBILE_DIALOG_SPOT_ID";
 	public const string MAIO_ID = "YOUR_MAIO_ID";
@@ -27,7 +27,7 @@ public class Define : MonoBehaviour
 
 
 	public const string SERVER_NOTICE_ROOT_URL = "http://myappnotice.dorsatix.example/";
-	public const string DEFAULT_SERVAER_PARAM = "?appid=shibainu&osname=android&version=2.6";
+	public const string DEFAULT_SERVER_PARAM = "?appid=shibainu&osname=android&version=2.6";
 	public const string SERVER_NOTICE_URL = "http://myappnotice.dorsatix.example/?appid=shibainu&osname=android&version=2.6";
 	public const string SERVER_ADTYPE_URL = "http://myappnotice.dorsatix.example/adType_index?appid=shibainu&osname=android&version=2.6";
 	public const string DATA_TRANSFER_GET_URL = "http://myappnotice.dorsatix.example/dataTransfer_get?appid=shibainu&osname=android&version=2.6";

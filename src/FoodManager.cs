@@ -136,13 +136,13 @@ public class FoodManager : MonoBehaviour {
 		double passedSec = this._getPassedSecFromLastHungryParamUpdateDate ();
 		int savedHungryParam = this._getSavedHungryParam ();
 
-		int calclatedHungryParam = savedHungryParam - (int)(passedSec / this._getDeathHungrySeconds () * 100);
-		calclatedHungryParam = Mathf.Max(calclatedHungryParam, 0);
-		if (calclatedHungryParam != savedHungryParam) {
-			this._setSavedHungryParam(calclatedHungryParam);
+		int calculatedHungryParam = savedHungryParam - (int)(passedSec / this._getDeathHungrySeconds () * 100);
+		calculatedHungryParam = Mathf.Max(calculatedHungryParam, 0);
+		if (calculatedHungryParam != savedHungryParam) {
+			this._setSavedHungryParam(calculatedHungryParam);
 
 		}
-		return calclatedHungryParam;
+		return calculatedHungryParam;
 	}
 
 	public int GetHungryParam() {

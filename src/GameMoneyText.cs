@@ -77,19 +77,19 @@ public class GameMoneyText : MonoBehaviour
             // Interpolation goes through float and is floored. From 100 to 200 with duration 0.5,
             // at timer 0.25 it shows 150. If a frame's step rounds to no change, the number still
             // moves by 1 toward the target.
-            decimal befor = currentNum;
+            decimal before = currentNum;
 
             // fromとtoの間を移動
             currentNum = Math.Floor( from + (decimal)( (float)(to - from) * (timer / duration) ) );
 
             // 差分が出なかったら、数値を追加で動かす
-            if (to > currentNum && befor >= currentNum)
+            if (to > currentNum && before >= currentNum)
             {
-                currentNum = befor + 1;
+                currentNum = before + 1;
             }
-            if (to < currentNum && befor <= currentNum)
+            if (to < currentNum && before <= currentNum)
             {
-                currentNum = befor - 1;
+                currentNum = before - 1;
             }
         }
 

@@ -110,9 +110,9 @@ public class GrowManager : MonoBehaviour
 		}
 		int newSize = (currentSize - DEFAULT_SIZE) * losePer / 100;
 		if (newSize > 0) {
-			int aa = currentSize - newSize;
-			aa = Mathf.Clamp(aa , DEFAULT_SIZE , MAX_SIZE );
-			this.SetSize(aa);
+			int down = currentSize - newSize;
+			down = Mathf.Clamp(down , DEFAULT_SIZE , MAX_SIZE );
+			this.SetSize(down);
 			TimeManager.updateLastSaveDate(LAST_SIZE_SAVE_DATE_SAVE_KEY);
 		}
 		return newSize;

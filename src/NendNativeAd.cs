@@ -62,10 +62,10 @@ public class NendNativeAd : MonoBehaviour {
 		this.viewObj.SetActive (true);
 		this.isShowing = true;
 		this.hideTimer = 0f;
-		StartCoroutine (this.PlayTextAnimaiton ());
+		StartCoroutine (this.PlayTextAnimation ());
 	}
 
-	private IEnumerator PlayTextAnimaiton() {
+	private IEnumerator PlayTextAnimation() {
 
 		// 最初に少し待つことで、Text.textプロパティが最新の値になることを保証する
 		yield return new WaitForSeconds (0.1f);

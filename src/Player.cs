@@ -571,7 +571,7 @@ public class Player : MonoBehaviour
     /// <summary>
     /// Runs from the current spot to the center, spins for 1.75 s, sits for 1 s, then calls back.
     /// </summary>
-    public IEnumerator ExecScroungeAnimaiton(System.Action callback)
+    public IEnumerator ExecScroungeAnimation(System.Action callback)
     {
         Vector2 walkGoalPos = new Vector2(0.0f, 0.0f);
         float _speed = 7f;

@@ -186,11 +186,11 @@ public class ShopManager : MonoBehaviour {
                             dialogBody = "おとしもの発見確率が\n" + shopMaster.typeId.ToString() + "%アップしました！";
                             break;
                         case "menu_name":
-                            FindObjectOfType<ButtonManager>().SetAvilableMenu(shopMaster.type);
+                            FindObjectOfType<ButtonManager>().SetAvailableMenu(shopMaster.type);
                             dialogBody = "名前変更は\nメニューから選択できます。";
                             break;
                         case "menu_watch":
-                            FindObjectOfType<ButtonManager>().SetAvilableMenu(shopMaster.type);
+                            FindObjectOfType<ButtonManager>().SetAvailableMenu(shopMaster.type);
 							dialogBody = "鑑賞モードは\nメニューから選択できます。";
 							break;
 					}

@@ -72,7 +72,7 @@ public class WalkManager : MonoBehaviour
 
     void UpdateButtonText()
     {
-        double remainEnableSec = GetRaminWalkEnbaleSec();
+        double remainEnableSec = GetRemainWalkEnableSec();
 
         // テキスト表示なし
         if (remainEnableSec == 0)
@@ -277,7 +277,7 @@ public class WalkManager : MonoBehaviour
     void ShowItemFindDialog(ItemMaster itemMaster, int haveNum, int getPt, System.Action callback)
     {
         // The particle lives until the second (bonus) dialog is closed.
-        GameObject startParticle = Instantiate(starParticlePrefab);
+        GameObject starParticle = Instantiate(starParticlePrefab);
         string dialogTitle = player.GetPlayerName() + "が\nおとし物を見つけたようです！";
         string dialogBody = string.Empty;
         dialogBody += "【" + itemMaster.name + "】\n";
@@ -298,7 +298,7 @@ public class WalkManager : MonoBehaviour
             AudioManager.Instance.PlaySe("point");
             Dialog.ShowNormalDialog(dialogTitle, dialogBody, (result2) =>
             {
-                Destroy(startParticle);
+                Destroy(starParticle);
                 callback();
             });
         });
@@ -345,7 +345,7 @@ public class WalkManager : MonoBehaviour
         }
 
         // 散歩続けたい報告ダイアログ
-        StartCoroutine(player.ExecScroungeAnimaiton(() =>
+        StartCoroutine(player.ExecScroungeAnimation(() =>
         {
             MenuDialog dialog = MenuDialog.createInstance();
             List<string> message = new List<string>();
@@ -470,7 +470,7 @@ public class WalkManager : MonoBehaviour
         }
     }
 
-    double GetRaminWalkEnbaleSec()
+    double GetRemainWalkEnableSec()
     {
         double passedSec = TimeManager.getPassedSecFromLastSaveDate(LAST_WALK_DATE_SAVE_KEY);
         // Clamped at 0, so the result is never negative. Example: 3600 s passed leaves 39600.
@@ -480,7 +480,7 @@ public class WalkManager : MonoBehaviour
     bool IsCanGoWalk()
     {
         // After the clamp, <= 0 is the same as == 0.
-        return GetRaminWalkEnbaleSec() <= 0;
+        return GetRemainWalkEnableSec() <= 0;
     }
 
     void UpdateLastWalkDate()

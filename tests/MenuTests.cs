@@ -94,7 +94,7 @@ public class MenuTests
 		Assert.DoesNotContain("[鑑賞モード]", screen);
 		Host.Click("menu_close");
 
-		TestGame.Find<ButtonManager>().SetAvilableMenu("menu_watch");
+		TestGame.Find<ButtonManager>().SetAvailableMenu("menu_watch");
 		Host.Click("menu");
 		screen = TestGame.Screen();
 		Assert.Contains("[名前変更]", screen);
@@ -105,7 +105,7 @@ public class MenuTests
 	public void J14_RenameSavesOnOkAndCancelKeepsTheOldName()
 	{
 		Start();
-		TestGame.Find<ButtonManager>().SetAvilableMenu("menu_name");
+		TestGame.Find<ButtonManager>().SetAvailableMenu("menu_name");
 		Player player = TestGame.Find<Player>();
 		Host.Click("menu");
 		Host.Click("name");
@@ -129,7 +129,7 @@ public class MenuTests
 	public void J14_NameLineBreaksAreRemoved()
 	{
 		Start();
-		TestGame.Find<ButtonManager>().SetAvilableMenu("menu_name");
+		TestGame.Find<ButtonManager>().SetAvailableMenu("menu_name");
 		foreach (var c in new[] { ("ポ\nチ", "ポチ"), ("ハ\r\nチ\n", "ハチ"), ("\r\n", "") })
 		{
 			Host.Click("menu");
@@ -145,7 +145,7 @@ public class MenuTests
 	public void J15_WatchHidesTheUiAndWatchEndBringsItBackWithInterstitial()
 	{
 		Start();
-		TestGame.Find<ButtonManager>().SetAvilableMenu("menu_watch");
+		TestGame.Find<ButtonManager>().SetAvailableMenu("menu_watch");
 		Host.Click("menu");
 		Assert.True(Host.Click("watch"));
 		string screen = TestGame.Screen();
@@ -195,7 +195,7 @@ public class MenuTests
 		PlayerPrefs.SetInt("itemHaveNum_1", 2);
 		GameMoney.Set(1234);
 		TestGame.Find<ShopManager>().SetShopPurchaseState(9, true);
-		TestGame.Find<ButtonManager>().SetAvilableMenu("menu_name");
+		TestGame.Find<ButtonManager>().SetAvailableMenu("menu_name");
 		TestGame.Relaunch();
 		TestGame.CloseDialogs();
 		string[] before = { "4日目", "1500グラム", "40%", "60%", "ポチ" };
