@@ -204,8 +204,7 @@ public class AppManager : MonoBehaviour {
 	/// <returns>The day.</returns>
 	private int GetDay() {
 		double passedSec = TimeManager.getPassedSecFromLastSaveDate (GAME_START_DATE_SAVE_KEY);
-		int elapsedDay = (int)(passedSec / (60f * 60f * 24f)) + 1;
-		return elapsedDay;
+		return (int)(passedSec / (60f * 60f * 24f)) + 1;
 	}
 
 	/// <summary>

@@ -501,7 +501,7 @@ public class AudioManager : MonoBehaviour
             return true;
         }
         
-        var bgm = Resources.Load<AudioClip>("Audio/BGM/" + fileName) as AudioClip;
+        var bgm = Resources.Load<AudioClip>("Audio/BGM/" + fileName);
         if (bgm != null)
         {
             AudioClipDict.Add(fileName, bgm);
@@ -521,7 +521,7 @@ public class AudioManager : MonoBehaviour
             return true;
         }
 
-        var se = Resources.Load<AudioClip>("Audio/SE/" + fileName) as AudioClip;
+        var se = Resources.Load<AudioClip>("Audio/SE/" + fileName);
         if (se != null)
         {
             AudioClipDict.Add(fileName, se);

@@ -86,7 +86,7 @@ public class ButtonManager : MonoBehaviour
 		case "name":
 			this.CloseMenuPanel ();
 			// ダイアログを表示
-			var panel = UnityEngine.Object.Instantiate (this.nameInputPanelPrefab) as GameObject;
+			var panel = UnityEngine.Object.Instantiate (this.nameInputPanelPrefab);
 			panel.transform.SetParent (this.parentCanvas.transform, false);
 			break;
 		case "watch":
@@ -147,8 +147,7 @@ public class ButtonManager : MonoBehaviour
 	/// </summary>
 	private void UpdateBgmConfigButtonText() {
 		var currentBgm = FindObjectOfType<BgmManager>().GetCurrentBgmName();
-		var text = "BGM:" + currentBgm;
-		this.bgmConfigButtonText.text = text;
+		this.bgmConfigButtonText.text = "BGM:" + currentBgm;
 	}
 
 	private void UpdateMenuButtonState() {

@@ -50,7 +50,7 @@ public class DataTransferManager : MonoBehaviour {
 	}
 
 	public void StartGetData () {
-		GameObject codeInputPanel = (GameObject)Instantiate (codeInputPanelPrefab);
+		GameObject codeInputPanel = Instantiate (codeInputPanelPrefab);
 		codeInputPanel.transform.SetParent (parentCanvas.transform, false);
 	}
 
@@ -79,8 +79,7 @@ public class DataTransferManager : MonoBehaviour {
 	}
 
 	private IEnumerator GetJson (string url, System.Action<string> callback) {
-		string serverNoticeUrl = url;
-		WWW www = new WWW (serverNoticeUrl);
+		WWW www = new WWW (url);
 		yield return www;
 		if (www.error == null && this.IsJson (www.text)) {
 			callback (www.text);

@@ -22,7 +22,7 @@ public class DefaultDialog : MonoBehaviour
 	public static DefaultDialog createInstance ()
 	{
 		GameObject obj = (GameObject)Resources.Load (prefabPath);
-		GameObject dialogObj = (GameObject)Instantiate (obj);
+		GameObject dialogObj = Instantiate (obj);
 		return dialogObj.GetComponent<DefaultDialog> ();
 	}
 
@@ -40,7 +40,7 @@ public class DefaultDialog : MonoBehaviour
 			int reversedIndex = buttonTitleList.Count - i - 1;
 			int buttonNo = buttonTitleList.Count - i;
 
-			GameObject button = (GameObject)Instantiate (buttonPrefab);
+			GameObject button = Instantiate (buttonPrefab);
 			button.transform.SetParent (this.buttonParentObj.transform, false);
 			button.GetComponentInChildren<Text> ().text = buttonTitleList [reversedIndex];
 			button.name = buttonNo.ToString ();

@@ -113,12 +113,11 @@ public class FoodManager : MonoBehaviour {
 
 
 	private int _getSavedHungryParam () {
-		int hungryParam = PlayerPrefs.GetInt (this.hungryParamSaveKey, 70);
-		return hungryParam;
+		return PlayerPrefs.GetInt (this.hungryParamSaveKey, 70);
 	}
 
 	private void _setSavedHungryParam(int num) {
-		num = (int)Mathf.Clamp (num, 0, 100);
+		num = Mathf.Clamp (num, 0, 100);
 		PlayerPrefs.SetInt (this.hungryParamSaveKey, num);
 		this._updateLastHungryParamUpdateDateString ();
 	}
@@ -154,16 +153,14 @@ public class FoodManager : MonoBehaviour {
 
 
 	private double _getDeathHungrySeconds() {
-		double WEEK = 60 * 60 * 24 * 4;
-		return WEEK;
+		return 60 * 60 * 24 * 4;
 	}
 
 	public double getHungryNoticeSeconds(int per) {
 		int hungryParam = this._getHungryParam ();
 
 		int effectivePer = hungryParam - per;
-		double remainingSec = this._getDeathHungrySeconds () / 100 * effectivePer;
-		return remainingSec;
+		return this._getDeathHungrySeconds () / 100 * effectivePer;
 		
 	}
 

@@ -119,13 +119,12 @@ public class GrowManager : MonoBehaviour
 	}
 
 	private float GetScaleFromSize (int size) {
-		float addScale = ((float)(size - DEFAULT_SIZE) / (float)2000);
+		float addScale = ((float)(size - DEFAULT_SIZE) / 2000);
 		return DEFAULT_SCALE + (addScale * DEFAULT_SCALE);
 	}
 
 	private int GetSize () {
-		int playerSize = PlayerPrefs.GetInt (SIZE_SAVE_KEY, DEFAULT_SIZE);
-		return playerSize;
+		return PlayerPrefs.GetInt (SIZE_SAVE_KEY, DEFAULT_SIZE);
 	}
 
 	private void SetSize (int size) {

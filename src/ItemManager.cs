@@ -66,7 +66,7 @@ public class ItemManager : MonoBehaviour
         //ヘッダーUIの設定
         itemMenuPanel.titleText.text = "おとし物";
         // Shown to one decimal place, e.g. 3 of 8 items found gives "37.5%".
-        itemMenuPanel.subText.text = "" + GetItemCompPercent().ToString("F1") + "%";
+        itemMenuPanel.subText.text = GetItemCompPercent().ToString("F1") + "%";
         itemMenuPanel.headerIconImage.sprite = Resources.Load<Sprite>("Sprite/icon/collection");
 
         //メニューのクリア
@@ -236,7 +236,7 @@ public class ItemManager : MonoBehaviour
 
         // e.g. 3 owned out of 8 gives 37.5. With no items at all this is a float 0/0, which gives
         // NaN rather than an exception.
-        return (float)haveNum / (float)ItemMasterManager.Instance.GetAll().Count * 100f;
+        return (float)haveNum / ItemMasterManager.Instance.GetAll().Count * 100f;
     }
 
     /// <summary>
@@ -343,7 +343,7 @@ public class ItemManager : MonoBehaviour
     public bool GetItemNewState(int itemId)
     {
         // Stored as 1 or 0. A missing key reads as not new.
-        return PlayerPrefs.GetInt(GetItemNewStateSaveKey(itemId), 0) == 1 ? true : false;
+        return PlayerPrefs.GetInt(GetItemNewStateSaveKey(itemId), 0) == 1;
     }
     /// <summary>
     /// アイテムの未読状態を登録

@@ -24,7 +24,7 @@ public class MenuDialog : MonoBehaviour
     public static MenuDialog createInstance()
     {
         GameObject prefab = (GameObject)Resources.Load(prefabPath);
-        GameObject instance = (GameObject)Object.Instantiate(prefab);
+        GameObject instance = Object.Instantiate(prefab);
         return instance.GetComponent<MenuDialog>();
     }
 

@@ -79,9 +79,8 @@ public class Player : MonoBehaviour
 
         if (isMoveToTapPos)
         {
-            float _speed = foodMoveSpeed;
             // Tap moves use the faster food speed of 4 units/s.
-            transform.position = Vector2.MoveTowards(transform.position, goalPos, _speed * Time.deltaTime);
+            transform.position = Vector2.MoveTowards(transform.position, goalPos, foodMoveSpeed * Time.deltaTime);
             if (Vector2.Distance(transform.position, goalPos) <= 0.1f)
             {
                 isMoveToTapPos = false;
@@ -140,7 +139,6 @@ public class Player : MonoBehaviour
         isMoving = true;
         SetPlayerAnimation("walk");
 
-        float playerYOffset = (transform.localScale.y * 1f) / 2f;
         // Random walk target within x -2.9 to 2.9, y -3.4 to 2.4, at z -0.1.
         float posX = Random.Range(-2.9f, 2.9f);
         float posY = Random.Range(-3.4f, 2.4f);
@@ -211,15 +209,7 @@ public class Player : MonoBehaviour
             }
         }
 
-        float goalPosOffsetX = 0;
-        if (isFlip)
-        {
-            goalPosOffsetX = transform.position.x - mousePosObj.transform.position.x;
-        }
-        else
-        {
-            goalPosOffsetX = transform.position.x - mousePosObj.transform.position.x;
-        }
+        float goalPosOffsetX = transform.position.x - mousePosObj.transform.position.x;
         // Shifts the goal so mouse_pos, not the pivot, lands on the food. e.g. dog at (1,0),
         // mouse_pos at (1.5,0.2) and food at (0,0) give goal (-0.5,-0.2).
         float goalPosOffsetY = transform.position.y - mousePosObj.transform.position.y;
@@ -249,15 +239,7 @@ public class Player : MonoBehaviour
                 transform.localScale = new Vector3(transform.localScale.x * -1, transform.localScale.y, transform.localScale.z);
             }
         }
-        float goalPosOffsetX = 0;
-        if (isFlip)
-        {
-            goalPosOffsetX = transform.position.x - mousePosObj.transform.position.x;
-        }
-        else
-        {
-            goalPosOffsetX = transform.position.x - mousePosObj.transform.position.x;
-        }
+        float goalPosOffsetX = transform.position.x - mousePosObj.transform.position.x;
         float goalPosOffsetY = transform.position.y - mousePosObj.transform.position.y;
         goalPos = new Vector3(goalPos.x + goalPosOffsetX, goalPos.y + goalPosOffsetY, goalPos.z);
 

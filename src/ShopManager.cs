@@ -117,7 +117,7 @@ public class ShopManager : MonoBehaviour {
 	{
 		GoogleAnalytics.Send ("/Shop/PointVideoAdClick");
 		if (adManager.IsVideoAdReady ()) {
-			adManager.ShowVideoAd (new System.Action<bool>((bool result) => {
+			adManager.ShowVideoAd ((bool result) => {
 				if(result)
 				{
 					VideoRewardPointMaster rewardResult;
@@ -129,8 +129,7 @@ public class ShopManager : MonoBehaviour {
 						// それ以外はランダムにもらえる
 						rewardResult = VideoRewardPointMasterManager.Instance.GetRandomResult();
 					}
-					int giveGameMoney = rewardResult.pt;
-					GameMoney.Add(giveGameMoney);
+					GameMoney.Add(rewardResult.pt);
 					// ポイントをもらえた！ダイアログを出す
 					GameObject dialogObj = Instantiate(videoRewardResultDialogPrefab);
 					VideoRewardResultDialog dialog = dialogObj.GetComponent<VideoRewardResultDialog>();
@@ -139,7 +138,7 @@ public class ShopManager : MonoBehaviour {
 						UpdateMenuPanel();
 					});
 				}
-			}));
+			});
 		} else {
 			Dialog.ShowNormalDialog ("動画の取得に失敗しました", "時間をおいて再度お試しください", null);
 			UpdateMenuPanel ();
@@ -154,13 +153,13 @@ public class ShopManager : MonoBehaviour {
 	private void OnMenuPanelItemClick(int shopId)
 	{
 		var shopMaster = ShopMasterManager.Instance.Get (shopId);
-		if (GameMoney.Get () < (decimal)shopMaster.price) {
+		if (GameMoney.Get () < shopMaster.price) {
 			Dialog.ShowTitleDialog ("ポイントが足りません", null);
 		} else {
 			string title = shopMaster.price.ToString () + "ptで\n【" + shopMaster.categoryTitle + "・" + shopMaster.name + "】\nを購入しますか？";
 			Dialog.ShowSelectDialog (title, (bool result)=>{
 				// ゲームマネーを消費
-				if(result && GameMoney.Use((decimal)shopMaster.price)) {
+				if(result && GameMoney.Use(shopMaster.price)) {
 					// 購入状態を保存
 					SetShopPurchaseState(shopMaster.shopId, true);
 					// 購入完了ダイアロ

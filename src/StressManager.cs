@@ -78,7 +78,7 @@ public class StressManager : MonoBehaviour {
 	/// </summary>
 	private void _setSavedStressParam(int num)
 	{
-		num = (int)Mathf.Clamp (num, 0 , 100);
+		num = Mathf.Clamp (num, 0 , 100);
 		PlayerPrefs.SetInt(stressParamSaveKey, num);
 		// 最終ストレスパラメタ更新日を更新しておく
 		_updateLastStressParamUpdateDateString();
@@ -98,8 +98,7 @@ public class StressManager : MonoBehaviour {
 	/// <returns>The passed seconds from last stress param update date.</returns>
 	private double _getPassedSecFromLastStressParamUpdateDate()
 	{
-		double passedSec = TimeManager.getPassedSecFromLastSaveDate (lastStressParamUpdateDateSaveKey);
-		return passedSec;
+		return TimeManager.getPassedSecFromLastSaveDate (lastStressParamUpdateDateSaveKey);
 	}
 
 	/// <summary>
@@ -112,7 +111,7 @@ public class StressManager : MonoBehaviour {
 		int savedStressParam = _getSavedStressParam ();
 		// 経過している秒数の比だけストレスをふやす
 		int updatedStressParam = savedStressParam + (int)(passedSecFromLastStressParamUpdateDate / _getDeathStressSeconds() * 100);
-		updatedStressParam = (int)Mathf.Clamp (updatedStressParam, 0 , 100);
+		updatedStressParam = Mathf.Clamp (updatedStressParam, 0 , 100);
 		if (updatedStressParam != savedStressParam) {
 			_setSavedStressParam (updatedStressParam);
 		}
@@ -125,8 +124,7 @@ public class StressManager : MonoBehaviour {
 	/// <returns>The death stress seconds.</returns>
 	private double _getDeathStressSeconds()
 	{
-		double seconds = 7d*24d*60d*60d;
-		return seconds;
+		return 7d*24d*60d*60d;
 	}
 
 	/// <summary>
@@ -137,8 +135,7 @@ public class StressManager : MonoBehaviour {
 	{
 		int stressParam = _getStressParam();
 		int diffPer = per - stressParam;
-		double seconds = _getDeathStressSeconds() / 100 * diffPer;
-		return seconds;
+		return _getDeathStressSeconds() / 100 * diffPer;
 	}
 
 	/// <summary>

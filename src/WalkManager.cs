@@ -353,7 +353,7 @@ public class WalkManager : MonoBehaviour
             string bodyText = playerName + "はもう少しさんぽを\n続けたがっているようです。";
             message.Add("動画を見てさんぽを続ける");
             // The hours shown are fixed text; keep them equal to WALK_ENABLE_INTERVAL_SEC.
-            message.Add("帰る\n（次に行けるのは" + (int)12 + "時間後です）");
+            message.Add("帰る\n（次に行けるのは" + 12 + "時間後です）");
             dialog.SetData(bodyText, message, true);
             // The close button is hidden so the player must choose. Any index other than 1 still
             // goes home.
