@@ -169,7 +169,7 @@ public class AppManager : MonoBehaviour {
 		this.stressManager.Initialize ();
 		this.foodManager.Initialize ();
 		FindObjectOfType<WalkManager> ().ResetLastWalkData ();
-		playerClass.SetPlayerName ("柴犬");
+		playerClass.SetPlayerName (Define.DEFAULT_PLAYER_NAME);
 	}
 
 	/// <summary>
@@ -229,9 +229,7 @@ public class AppManager : MonoBehaviour {
 		Dialog.ShowSelectDialog("遊んでくれてありがとうございます！", "もしこのアプリを気に入ったら、レビューを書いて応援していただけませんか？\n1分で終わります！", "応援する", "断る", (result) => {
 			PlayerPrefs.SetInt(reviewFlagName, 1);
 			if (result) {
-				string url = string.Empty;
-				url = "https://play.google.com/store/apps/details?id=jp.co.garverel.shibainu";
-				Application.OpenURL(url);
+				Application.OpenURL(Define.AN_STORE_URL);
 				GoogleAnalytics.Send("/Review/Yes");
 			} else {
 				GoogleAnalytics.Send("/Review/No");

@@ -121,9 +121,7 @@ public class ButtonManager : MonoBehaviour
 			this.UpdateBgmConfigButtonText ();
 			break;
 		case "review":
-			string url = string.Empty;
-			url = "https://play.google.com/store/apps/details?id=jp.co.garverel.shibainu";
-			Application.OpenURL (url);
+			Application.OpenURL (Define.AN_STORE_URL);
 			break;
 		default:
 			break;

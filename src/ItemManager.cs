@@ -378,9 +378,8 @@ public class ItemManager : MonoBehaviour
 
     private string GetItemNewStateSaveKey(int itemId)
     {
-        // This literal must keep matching itemNewStateSaveKey, or existing saved flags stop being
-        // found. e.g. itemId 12 gives "itemNewState_12".
-        return "itemNewState" + "_" + itemId;
+        // e.g. itemId 12 gives "itemNewState_12".
+        return itemNewStateSaveKey + "_" + itemId;
     }
 
     /// <summary>

@@ -10,7 +10,7 @@ public class WalkManager : MonoBehaviour
     /// <summary>
     /// 12 h = 43200 s, counted from the saved last-walk date.
     /// </summary>
-    const double WALK_ENABLE_INTERVAL_SEC = 12 * 60 * 60; // 12時間
+    const double WALK_ENABLE_INTERVAL_SEC = Define.WALK_INTERVAL_HOUR * 60 * 60; // 12時間
 
     public GameObject walkButtonRemainTextPanel;
     public Text walkButtonRemainText;
@@ -255,7 +255,7 @@ public class WalkManager : MonoBehaviour
             int itemHaveNum = itemManager.GetItemHaveNum(itemMaster.itemId);
             // The count is read after adding, so 1 means the item is new: 100 pt, and repeats give
             // 30.
-            getPt = itemHaveNum == 1 ? 100 : 30;
+            getPt = itemHaveNum == 1 ? Define.ITEM_NEW_FIND_REWARD : Define.ITEM_NORMAL_FIND_REWARD;
             GameMoney.Add(getPt);
             ShowItemFindDialog(itemMaster, itemHaveNum, getPt, () =>
             {
@@ -265,7 +265,7 @@ public class WalkManager : MonoBehaviour
         else
         {
             // A leg without an item always pays 10 pt.
-            getPt = 10;
+            getPt = Define.WALK_NORMAL_END_REWARD;
             GameMoney.Add(getPt);
             ShowNormalResultDialog(getPt, () =>
             {
@@ -352,8 +352,7 @@ public class WalkManager : MonoBehaviour
             string playerName = player.GetPlayerName();
             string bodyText = playerName + "はもう少しさんぽを\n続けたがっているようです。";
             message.Add("動画を見てさんぽを続ける");
-            // The hours shown are fixed text; keep them equal to WALK_ENABLE_INTERVAL_SEC.
-            message.Add("帰る\n（次に行けるのは" + 12 + "時間後です）");
+            message.Add("帰る\n（次に行けるのは" + Define.WALK_INTERVAL_HOUR + "時間後です）");
             dialog.SetData(bodyText, message, true);
             // The close button is hidden so the player must choose. Any index other than 1 still
             // goes home.
