@@ -272,9 +272,9 @@ public class AppManager : MonoBehaviour {
 			this.buttons.SetActive (true);
 			this.nativeAdCanvas.SetActive (true);
 			string name = GameObject.FindObjectOfType<Player>().GetPlayerName();
-			string texts = "うちの[p1]がここまで大きくなりました。\n[iPhone] https://itunes.apple.com/jp/app/id1116467838\n[Android] https://play.google.com/store/apps/details?id=jp.co.garverel.shibainu";
-			texts = texts.Replace("[p1]", name);
-			SocialConnector.Share (texts, string.Empty, imagePath);
+			string shareText = "うちの[p1]がここまで大きくなりました。\n[iPhone] https://itunes.apple.com/jp/app/id1116467838\n[Android] https://play.google.com/store/apps/details?id=jp.co.garverel.shibainu";
+			shareText = shareText.Replace("[p1]", name);
+			SocialConnector.Share (shareText, string.Empty, imagePath);
 			this.state = STATE.NORMAL;
 		});
 	}
